@@ -6,7 +6,6 @@ using Microsoft.EntityFrameworkCore;
 using System.Linq.Dynamic.Core;
 
 using Volo.Abp.Domain.Repositories.EntityFrameworkCore;
-using Volo.Abp.DynamicProxy;
 using Volo.Abp.EntityFrameworkCore;
 
 namespace Jalrinix.Schedule.EntityFrameworkCore;

@@ -23,7 +23,6 @@ using Microsoft.EntityFrameworkCore;
 
 using Jalrinix.AbpExtensions.Users;
 using Volo.Abp.Data;
-using Volo.Abp.DependencyInjection;
 using Volo.Abp.EntityFrameworkCore;
 using Volo.Abp.EntityFrameworkCore.Modeling;
 
@@ -53,6 +52,7 @@ public class ScheduleDbContext : AbpDbContext<ScheduleDbContext>, IScheduleDbCon
     public DbSet<ScheduleEntity> Schedules { get; set; }
     public DbSet<ScheduleGenerationInstance> ScheduleGenerationInstances { get; set; }
     public DbSet<ScheduleCycle> ScheduleCycles { get; set; }
+    public DbSet<UserBase> UserBases { get; set; }
 
     public ScheduleDbContext(DbContextOptions<ScheduleDbContext> options)
         : base(options)

@@ -6,10 +6,9 @@ using System.Linq.Dynamic.Core;
 using System.Threading;
 using System.Threading.Tasks;
 using Jalrinix.Schedule.EntityFrameworkCore;
-using Jalrinix.Schedule.Users;
+using Jalrinix.AbpExtensions.Users;
 using Volo.Abp.Domain.Repositories.EntityFrameworkCore;
 using Volo.Abp.EntityFrameworkCore;
-using Volo.Abp.Users.EntityFrameworkCore;
 using System.Linq.Expressions;
 using Jalrinix.Schedule.Schedules;
 
@@ -69,8 +68,8 @@ namespace Jalrinix.Schedule.WorkItems
         protected virtual async Task<IQueryable<WorkItemWithNavigationProperties>> GetQueryForNavigationProperties()
         {
             return from workItem in (await GetQueryableAsync())
-                   join schedule in (await GetDbContextAsync()).Set<Schedule.Schedule>() on workItem.ScheduleId equals schedule.Id
-                   join user in (await GetDbContextAsync()).Set<AppUser>() on workItem.UserId equals user.Id into users
+                   join schedule in (await GetDbContextAsync()).Set<ScheduleEntity>() on workItem.ScheduleId equals schedule.Id
+                   join user in (await GetDbContextAsync()).Set<UserBase>() on workItem.UserId equals user.Id into users
                    from user in users.DefaultIfEmpty()
                    select new WorkItemWithNavigationProperties
                    {

@@ -86,6 +86,8 @@ public static class ScheduleDbContextModelCreatingExtensions
             b.Property(x => x.Priority).IsRequired()
                 .HasColumnName(nameof(ScheduleEntity.Priority));
             b.Property(x => x.Imei).HasColumnName(nameof(ScheduleEntity.Imei));
+            b.HasOne(x => x.SchedulePlanning).WithOne().HasForeignKey<SchedulePlanning>(x => x.ScheduleId);
+            b.HasOne(x => x.ScheduleParticipant).WithOne().HasForeignKey<ScheduleParticipant>(x => x.ScheduleId);
         });
 
         // 配置排程参与人实体
