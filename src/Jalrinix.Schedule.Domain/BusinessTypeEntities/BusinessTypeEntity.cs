@@ -12,7 +12,7 @@ public class BusinessTypeEntity : Entity<Guid>
 
     public string Key { get; set; }
 
-    public string Description { get; set; }
+    public string? Description { get; set; }
 
     public Guid? FileToken { get; set; }
 
@@ -20,5 +20,5 @@ public class BusinessTypeEntity : Entity<Guid>
 
     public bool? IsLogin { get; set; }
 
-    public string Url { get; set; }
+    public string? Url { get; set; }
 }

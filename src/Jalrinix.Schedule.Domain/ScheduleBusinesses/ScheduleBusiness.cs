@@ -18,7 +18,7 @@ public class ScheduleBusiness : Entity<Guid>
 
     public Guid? BusinessId { get; set; }
 
-    public string BusinessName { get; set; }
+    public string? BusinessName { get; set; }
 }
 
 public static class ScheduleBusinessConsts

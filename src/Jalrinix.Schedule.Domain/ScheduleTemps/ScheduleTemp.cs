@@ -21,7 +21,7 @@ public class ScheduleTemp : Entity<Guid>
 
     public DateTime CreateTime { get; set; }
 
-    public string Url { get; set; }
+    public string? Url { get; set; }
 }
 
 /// <summary>排程模板关联业务</summary>

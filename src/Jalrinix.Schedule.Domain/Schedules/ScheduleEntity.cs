@@ -16,7 +16,7 @@ public class ScheduleEntity : Entity<Guid>
 
     public string Name { get; set; }
 
-    public string Description { get; set; }
+    public string? Description { get; set; }
 
     public Guid? UserId { get; set; }
 
@@ -26,7 +26,7 @@ public class ScheduleEntity : Entity<Guid>
 
     public int Priority { get; set; }
 
-    public string Imei { get; set; }
+    public string? Imei { get; set; }
 
     public SchedulePlanning SchedulePlanning { get; set; }
 

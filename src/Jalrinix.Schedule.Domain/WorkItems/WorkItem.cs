@@ -16,7 +16,7 @@ public class WorkItem : Entity<Guid>
 
     public string Name { get; set; }
 
-    public string Description { get; set; }
+    public string? Description { get; set; }
 
     public Guid ScheduleId { get; set; }
 
@@ -28,7 +28,7 @@ public class WorkItem : Entity<Guid>
 
     public DateTime CreateTime { get; set; }
 
-    public string Imei { get; set; }
+    public string? Imei { get; set; }
 }
 
 public static class WorkItemConsts
