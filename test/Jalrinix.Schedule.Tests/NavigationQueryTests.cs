@@ -105,6 +105,8 @@ public class NavigationQueryTests : ScheduleDatabase
         var guests = await repository.GetListWithNavigationPropertiesAsync(userId: _guest.Id);
         Assert.Equal(guestTemplate.Id, Assert.Single(guests).ScheduleTemp.Id);
         Assert.Equal("guest", guests[0].User.UserName);
+        Assert.Equal(guestTemplate.Id, Assert.Single(await repository.GetListAsync(name: "b")).Id);
+        Assert.Equal(1, await repository.GetCountAsync(userId: _owner.Id));
     }
 
     [Fact]
