@@ -11,8 +11,6 @@ namespace Jalrinix.AbpExtensions.Users
 {
     public class UserBase : Entity<Guid>
     {
-        public Guid? TenantId { get; set; }
-
         public string UserName { get; set; }
     }
 }
@@ -27,8 +25,7 @@ namespace Jalrinix.AbpExtensions.Users.EntityFrameworkCore
             {
                 b.ToTable(prefix + table);
                 b.ConfigureByConvention();
-                b.Property(x => x.TenantId).HasColumnName(nameof(UserBase.TenantId));
-                b.Property(x => x.UserName).IsRequired().HasMaxLength(256).HasColumnName(nameof(UserBase.UserName));
+                b.Property(x => x.UserName).IsRequired().HasColumnName(nameof(UserBase.UserName));
             });
         }
     }

@@ -21,14 +21,13 @@ namespace Volo.Abp
 
 namespace Volo.Abp.Data
 {
-    [AttributeUsage(AttributeTargets.Class | AttributeTargets.Interface)]
     public class ConnectionStringNameAttribute : Attribute
     {
         public string Name { get; }
 
         public ConnectionStringNameAttribute(string name)
         {
-            Name = Volo.Abp.Check.NotNull(name, nameof(name));
+            Name = name;
         }
     }
 }

@@ -36,7 +36,7 @@ namespace Volo.Abp.EntityFrameworkCore
 
         public DbContextProvider(TDbContext dbContext)
         {
-            _dbContext = Check.NotNull(dbContext, nameof(dbContext));
+            _dbContext = dbContext;
         }
 
         public Task<TDbContext> GetDbContextAsync()
@@ -53,23 +53,7 @@ namespace Volo.Abp.EntityFrameworkCore.Modeling
         /// <summary>Maps what the entity base brings: the Id of an Entity&lt;TKey&gt; is the key.</summary>
         public static void ConfigureByConvention(this EntityTypeBuilder b)
         {
-            if (typeof(Entity<>).IsAssignableFromGenericBase(b.Metadata.ClrType))
-            {
-                b.HasKey(nameof(Entity<object>.Id));
-            }
-        }
-
-        private static bool IsAssignableFromGenericBase(this System.Type genericBase, System.Type type)
-        {
-            for (var t = type; t != null; t = t.BaseType)
-            {
-                if (t.IsGenericType && t.GetGenericTypeDefinition() == genericBase)
-                {
-                    return true;
-                }
-            }
-
-            return false;
+            b.HasKey(nameof(Entity<object>.Id));
         }
     }
 }

@@ -4,5 +4,5 @@ public static class ScheduleDbProperties
 {
     public static string DbTablePrefix { get; set; } = string.Empty;
 
-    public static string? DbSchema { get; set; } = null;
+    public static string? DbSchema { get; set; }
 }
