@@ -93,11 +93,13 @@ public class NavigationQueryTests : ScheduleDatabase
     }
 
     [Fact]
-    public async Task Schedule_templates_come_with_their_user()
+    public async Task Schedule_templates_come_once_with_their_user_whatever_business_templates_they_link()
     {
         var ownerTemplate = new ScheduleTemp { Id = Guid.NewGuid(), Name = "a", Description = "a", UserId = _owner.Id, CreateTime = Day };
         var guestTemplate = new ScheduleTemp { Id = Guid.NewGuid(), Name = "b", Description = "b", UserId = _guest.Id, CreateTime = Day };
-        Add(ownerTemplate, guestTemplate);
+        Add(ownerTemplate, guestTemplate,
+            new ScheduleBusinessTemp { ScheduleTempId = ownerTemplate.Id, BusinessType = "order" },
+            new ScheduleBusinessTemp { ScheduleTempId = ownerTemplate.Id, BusinessType = "stock" });
         var repository = new EfCoreScheduleTempRepository(Provider);
 
         Assert.Equal("owner", Assert.Single(await repository.GetWithNavigationPropertiesAsync(ownerTemplate.Id)).User.UserName);

@@ -109,7 +109,7 @@ namespace Jalrinix.Schedule.ScheduleTemps
                         join base_user in (await GetDbContextAsync()).UserBases on scheduleTemp.UserId equals base_user.Id into base_users
                         from base_user in base_users.DefaultIfEmpty()
                         join scheduleBusinessTemp in (await GetDbContextAsync()).ScheduleBusinessTemps on scheduleTemp.Id equals scheduleBusinessTemp.ScheduleTempId into scheduleBusinessTemps
-                        from scheduleBusinessTemp in scheduleBusinessTemps.DefaultIfEmpty()
+                        from scheduleBusinessTemp in scheduleBusinessTemps.Take(1).DefaultIfEmpty()
                         select new ScheduleTempWithNavigationProperties
                         {
                             ScheduleTemp = scheduleTemp,
