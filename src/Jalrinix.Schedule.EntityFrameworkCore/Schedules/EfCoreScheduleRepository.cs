@@ -36,7 +36,7 @@ namespace Jalrinix.Schedule.Schedules
                 .WhereIf(createTimeMax != null, e => e.ScheduleEntity.CreateTime <= createTimeMax.Value)
                 .WhereIf(planStartTimeMin != null, e => e.SchedulePlanning.PlanStartTime >= planStartTimeMin.Value)
                 .WhereIf(planStartTimeMax != null, e => e.SchedulePlanning.PlanStartTime <= planStartTimeMax.Value)
-                .WhereIf(status != default, e => (int)e.ScheduleEntity.Status == (int)status).LongCountAsync();
+                .WhereIf(status != default, e => e.ScheduleEntity.Status == status).LongCountAsync();
         }
 
         public async Task<List<ScheduleWithNavigationProperties>> GetListWithNavigationPropertiesAsync(string filterText = null, string name = null, string description = null, Guid? userId = null, string imei = null, DateTime? createTimeMin = null, DateTime? createTimeMax = null, DateTime? planStartTimeMin = null, DateTime? planStartTimeMax = null, ScheduleStatus status = ScheduleStatus.进行中, string sorting = null, int maxResultCount = int.MaxValue, int skipCount = 0, CancellationToken cancellationToken = default)
@@ -48,7 +48,6 @@ namespace Jalrinix.Schedule.Schedules
         }
         protected virtual async Task<IQueryable<ScheduleWithNavigationProperties>> GetQueryForNavigationProperties()
         {
-            var dbContext = await GetDbContextAsync();
             return from schedule in (await GetDbSetAsync()).Include(x => x.SchedulePlanning)
                    select new ScheduleWithNavigationProperties
                    {
@@ -81,7 +80,7 @@ namespace Jalrinix.Schedule.Schedules
                 .WhereIf(createTimeMax != null, e => e.ScheduleEntity.CreateTime <= createTimeMax.Value)
                 .WhereIf(planStartTimeMin != null, e => e.SchedulePlanning.PlanStartTime >= planStartTimeMin.Value)
                 .WhereIf(planStartTimeMax != null, e => e.SchedulePlanning.PlanStartTime <= planStartTimeMax.Value)
-                .WhereIf(status != default, e => (int)e.ScheduleEntity.Status == (int)status);
+                .WhereIf(status != default, e => e.ScheduleEntity.Status == status);
         }
 
         public async Task<List<ScheduleEntity>> GetListAsync(
@@ -136,7 +135,7 @@ namespace Jalrinix.Schedule.Schedules
                 .WhereIf(userId == null && !string.IsNullOrWhiteSpace(imei), e => e.Imei == imei)
                 .WhereIf(createTimeMin != null, e => e.CreateTime >= createTimeMin.Value)
                 .WhereIf(createTimeMax != null, e => e.CreateTime <= createTimeMax.Value)
-                .WhereIf(status != default, e => (int)e.Status == (int)status);
+                .WhereIf(status != default, e => e.Status == status);
         }
     }
 }
