@@ -53,7 +53,7 @@ namespace Jalrinix.Schedule.WorkItemFiles
         {
             return query
                     .WhereIf(!string.IsNullOrWhiteSpace(filterText), e => true)
-                    .WhereIf(workItemId != null && workItemId != null, e => e.WorkItemId == workItemId)
+                    .WhereIf(workItemId != null, e => e.WorkItemId == workItemId)
                     .WhereIf(fileToken != null, e => e.FileToken == fileToken)
                 ;
         }

@@ -53,7 +53,7 @@ namespace Jalrinix.Schedule.WorkItemLabels
         {
             return query
                     .WhereIf(!string.IsNullOrWhiteSpace(filterText), e => e.Label.Contains(filterText))
-                    .WhereIf(workItemId != null && workItemId != null, e => e.WorkItemId == workItemId)
+                    .WhereIf(workItemId != null, e => e.WorkItemId == workItemId)
                     .WhereIf(!string.IsNullOrWhiteSpace(label), e => e.Label.Contains(label))
                 ;
         }

@@ -53,7 +53,7 @@ namespace Jalrinix.Schedule.WorkItemParticipants
         {
             return query
                     .WhereIf(!string.IsNullOrWhiteSpace(filterText), e => true)
-                    .WhereIf(workItemId != null && workItemId != null, e => e.WorkItemId == workItemId)
+                    .WhereIf(workItemId != null, e => e.WorkItemId == workItemId)
                     .WhereIf(userId.HasValue, e => e.UserId == userId)
                 ;
         }
