@@ -44,8 +44,8 @@ public static class ScheduleDbContextModelCreatingExtensions
 
         builder.Entity<ScheduleCycle>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "ScheduleCycles",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "ScheduleCycles",
+                options.Schema);
             b.ConfigureByConvention();
             b.Property(x => x.TenantId).HasColumnName(nameof(ScheduleCycle.TenantId));
             b.Property(x => x.Cron).IsRequired().HasMaxLength(50).HasColumnName(nameof(ScheduleCycle.Cron));
@@ -57,8 +57,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置排程生成实例实体
         builder.Entity<ScheduleGenerationInstance>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "ScheduleGenerationInstances",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "ScheduleGenerationInstances",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(ScheduleGenerationInstance.TenantId));
@@ -72,8 +72,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置排程主表实体
         builder.Entity<ScheduleEntity>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "Schedules",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "Schedules",
+                options.Schema);
             b.ConfigureByConvention();
             b.Property(x => x.TenantId).HasColumnName(nameof(ScheduleEntity.TenantId));
             b.Property(x => x.Name).IsRequired().HasMaxLength(2000)
@@ -93,8 +93,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置排程参与人实体
         builder.Entity<ScheduleParticipant>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "ScheduleParticipants",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "ScheduleParticipants",
+                options.Schema);
             b.ConfigureByConvention();
             b.Property(x => x.TenantId).HasColumnName(nameof(ScheduleParticipant.TenantId));
             b.Property(x => x.UserId).IsRequired()
@@ -106,8 +106,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置排程计划时间实体
         builder.Entity<SchedulePlanning>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "SchedulePlannings",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "SchedulePlannings",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(SchedulePlanning.TenantId));
@@ -122,8 +122,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置排程标签实体
         builder.Entity<ScheduleLabel>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "ScheduleLabels",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "ScheduleLabels",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(ScheduleLabel.TenantId));
@@ -136,8 +136,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置排程提醒配置实体
         builder.Entity<ScheduleRemindConfig>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "ScheduleRemindConfigs",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "ScheduleRemindConfigs",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(ScheduleRemindConfig.TenantId));
@@ -153,8 +153,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置排程提醒实例实体
         builder.Entity<ScheduleRemind>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "ScheduleReminds",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "ScheduleReminds",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(ScheduleRemind.TenantId));
@@ -170,8 +170,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置工作事项实体
         builder.Entity<WorkItem>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "WorkItems",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "WorkItems",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(WorkItem.TenantId));
@@ -189,8 +189,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置工作项参与人实体
         builder.Entity<WorkItemParticipant>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "WorkItemParticipants",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "WorkItemParticipants",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(WorkItemParticipant.TenantId));
@@ -203,8 +203,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置工作项关联业务实体
         builder.Entity<WorkItemBusiness>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "WorkItemBusinesses",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "WorkItemBusinesses",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(WorkItemBusiness.TenantId));
@@ -219,8 +219,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置工作事项标签实体
         builder.Entity<WorkItemLabel>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "WorkItemLabels",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "WorkItemLabels",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(WorkItemLabel.TenantId));
@@ -233,8 +233,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置工作事项文件实体
         builder.Entity<WorkItemFile>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "WorkItemFiles",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "WorkItemFiles",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(WorkItemFile.TenantId));
@@ -247,8 +247,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置排程文件实体
         builder.Entity<ScheduleFile>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "ScheduleFiles",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "ScheduleFiles",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(ScheduleFile.TenantId));
@@ -261,8 +261,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置用户业务类型实体
         builder.Entity<UserBusinessType>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "UserBusinessTypes",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "UserBusinessTypes",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(UserBusinessType.TenantId));
@@ -275,8 +275,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置业务类型实体表
         builder.Entity<BusinessTypeEntity>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "BusinessTypeEntities",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "BusinessTypeEntities",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(BusinessTypeEntity.TenantId));
@@ -292,8 +292,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置排程业务实体表
         builder.Entity<ScheduleBusiness>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "ScheduleBusinesses",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "ScheduleBusinesses",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(ScheduleBusiness.TenantId));
@@ -308,8 +308,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置排程模板实体表
         builder.Entity<ScheduleTemp>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "ScheduleTemps",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "ScheduleTemps",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(ScheduleTemp.TenantId));
@@ -323,8 +323,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置排程模板关联业务实体表
         builder.Entity<ScheduleBusinessTemp>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "ScheduleBusinessTemps",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "ScheduleBusinessTemps",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.ScheduleTempId).IsRequired()
@@ -337,8 +337,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置工作事项模板实体表
         builder.Entity<WorkItemTemp>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "WorkItemTemps",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "WorkItemTemps",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.Name).IsRequired().HasColumnName(nameof(WorkItemTemp.Name));
@@ -353,8 +353,8 @@ public static class ScheduleDbContextModelCreatingExtensions
         // 配置排程模板使用实体表
         builder.Entity<ScheduleTempUse>(b =>
         {
-            b.ToTable(ScheduleDbProperties.DbTablePrefix + "ScheduleTempUses",
-                ScheduleDbProperties.DbSchema);
+            b.ToTable(options.TablePrefix + "ScheduleTempUses",
+                options.Schema);
             b.ConfigureByConvention();
 
             b.Property(x => x.TenantId).HasColumnName(nameof(ScheduleTempUse.TenantId));

@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using Jalrinix.Schedule.EntityFrameworkCore;
+using Jalrinix.Schedule.Schedules;
 using Microsoft.EntityFrameworkCore;
 using Xunit;
 
@@ -20,5 +22,20 @@ public class SchemaTests : ScheduleDatabase
             "UserBusinessTypes", "WorkItemBusinesses", "WorkItemFiles", "WorkItemLabels", "WorkItemParticipants",
             "WorkItems", "WorkItemTemps"
         }, tables);
+    }
+
+    [Fact]
+    public void ConfigureSchedule_takes_the_table_prefix_and_schema_the_caller_gives()
+    {
+        var builder = new ModelBuilder();
+        builder.ConfigureSchedule(options =>
+        {
+            options.TablePrefix = "App";
+            options.Schema = "planning";
+        });
+
+        var schedules = builder.Model.FindEntityType(typeof(ScheduleEntity))!;
+        Assert.Equal("AppSchedules", schedules.GetTableName());
+        Assert.Equal("planning", schedules.GetSchema());
     }
 }
