@@ -1,5 +1,6 @@
 using System;
 using System.Linq;
+using System.Threading;
 using System.Threading.Tasks;
 using Jalrinix.AbpExtensions.Users;
 using Jalrinix.Schedule.EntityFrameworkCore;
@@ -49,6 +50,8 @@ public class NavigationQueryTests : ScheduleDatabase
         Assert.Equal(_device.Id, Assert.Single(later).ScheduleEntity.Id);
         Assert.Null(later[0].ScheduleParticipant);
         Assert.Equal(1, await repository.GetCountWithNavigationPropertiesAsync(planStartTimeMax: Day.AddDays(2)));
+        await Assert.ThrowsAnyAsync<OperationCanceledException>(() =>
+            repository.GetCountWithNavigationPropertiesAsync(cancellationToken: new CancellationToken(true)));
 
         var all = await repository.GetListWithNavigationPropertiesAsync();
         Assert.Equal(new[] { _device.Id, _shared.Id }, all.Select(x => x.ScheduleEntity.Id));

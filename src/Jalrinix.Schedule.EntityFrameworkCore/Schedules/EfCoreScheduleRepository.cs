@@ -36,7 +36,7 @@ namespace Jalrinix.Schedule.Schedules
                 .WhereIf(createTimeMax != null, e => e.ScheduleEntity.CreateTime <= createTimeMax.Value)
                 .WhereIf(planStartTimeMin != null, e => e.SchedulePlanning.PlanStartTime >= planStartTimeMin.Value)
                 .WhereIf(planStartTimeMax != null, e => e.SchedulePlanning.PlanStartTime <= planStartTimeMax.Value)
-                .WhereIf(status != default, e => e.ScheduleEntity.Status == status).LongCountAsync();
+                .WhereIf(status != default, e => e.ScheduleEntity.Status == status).LongCountAsync(GetCancellationToken(cancellationToken));
         }
 
         public async Task<List<ScheduleWithNavigationProperties>> GetListWithNavigationPropertiesAsync(string filterText = null, string name = null, string description = null, Guid? userId = null, string imei = null, DateTime? createTimeMin = null, DateTime? createTimeMax = null, DateTime? planStartTimeMin = null, DateTime? planStartTimeMax = null, ScheduleStatus status = ScheduleStatus.进行中, string sorting = null, int maxResultCount = int.MaxValue, int skipCount = 0, CancellationToken cancellationToken = default)
